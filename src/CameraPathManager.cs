@@ -252,8 +252,9 @@ namespace PriviZo.TransitionEffect
                 camPathAnim.Play();
                 if (callback != null)
                 {
-                    // Subscribed on every call without unsubscribing, so replaying with the same
-                    // callback adds it again.
+                    // Unsubscribed first, so replaying with the same callback keeps one
+                    // subscription.
+                    camPathAnim.AnimationFinishedEvent -= callback;
                     camPathAnim.AnimationFinishedEvent += callback;
                 }
             }

@@ -92,7 +92,7 @@ namespace PriviZo.TransitionEffect
         {
             if (_effectMgr != null)
             {
-                _effectMgr.StartEffect(effectType, startPos, destPos, startRot, destRot, false);
+                _effectMgr.StartEffect(effectType, startPos, destPos, startRot, destRot, bMoveBack);
             }
         }
 
