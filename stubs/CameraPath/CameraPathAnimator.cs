@@ -7,6 +7,7 @@ public class CameraPathAnimator : MonoBehaviour
     const float DefaultSpeed = 10f;
 
     float _percent;
+    float _length;
     float _sentUpTo;
     bool _playing;
 
@@ -15,8 +16,10 @@ public class CameraPathAnimator : MonoBehaviour
 
     public Transform animationObject;
 
+    // The length is measured once a play: the path is refitted before it plays, not during.
     public void Play()
     {
+        _length = GetComponent<CameraPath>().length;
         _percent = 0f;
         _sentUpTo = -1f;
         _playing = true;
@@ -40,7 +43,7 @@ public class CameraPathAnimator : MonoBehaviour
             return;
         CameraPath path = GetComponent<CameraPath>();
         float speed = path.speedList.listEnabled ? path.speedList.speed : DefaultSpeed;
-        _percent = Mathf.Min(1f, _percent + Time.deltaTime * speed / path.length);
+        _percent = Mathf.Min(1f, _percent + Time.deltaTime * speed / _length);
         if (animationObject != null)
         {
             animationObject.position = path.GetPathPosition(_percent);
