@@ -156,8 +156,8 @@ namespace PriviZo.TransitionEffect
             }
             else
             {
-                // Bundles loaded here are not added to the cache.
                 ab = AssetBundle.LoadFromFile(path);
+                AssetCacheDic.Add(path, ab);
             }
             if (ab == null)
             {
@@ -196,7 +196,8 @@ namespace PriviZo.TransitionEffect
             {
                 foreach (string id in AssetCacheDic.Keys)
                 {
-                    AssetCacheDic[id].Unload(true);
+                    if (AssetCacheDic[id] != null)
+                        AssetCacheDic[id].Unload(true);
                 }
                 AssetCacheDic.Clear();
             }

@@ -93,9 +93,9 @@ namespace PriviZo.TransitionEffect
             Vector3 curConfRot = camPathOri.eulerAngles[curOriIndex];
             curConfRot = ReverseRot(curConfRot); 
             
-            // Exact Vector3 equality, so a pose that already matches leaves the recorded
-            // orientations untouched.
-            if (curConfRot == rot)
+            // Exact Vector3 equality against the live anchor, so a pose that already matches
+            // leaves the orientations untouched.
+            if (curOri.rotation.eulerAngles == rot)
             {
                 return;
             }
@@ -279,7 +279,7 @@ namespace PriviZo.TransitionEffect
 
         public void OnCamPath01AnimEnd()
         {
-            StopCamAnim(_camPath01);
+            StopCamAnim(_curCamPath01);
             if (OnCamAnimEnd != null)
             {
                 OnCamAnimEnd();
@@ -287,7 +287,7 @@ namespace PriviZo.TransitionEffect
         }
         public void OnCamPath02AnimEnd()
         {
-            StopCamAnim(_camPath02);
+            StopCamAnim(_curCamPath02);
             if (OnCamAnimEnd != null)
             {
                 OnCamAnimEnd();

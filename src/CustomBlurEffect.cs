@@ -113,7 +113,7 @@ namespace PriviZo.TransitionEffect
             float delayTime = 0.0f;
             // A running effect or an inactive object ignores the call, so overlapping plays never
             // restart it.
-            if (_bPlay || !gameObject.activeSelf)
+            if (_bPlay || !gameObject.activeInHierarchy)
                 return;
             enabled = true;
             _delayTime = delayTime;
@@ -153,9 +153,8 @@ namespace PriviZo.TransitionEffect
                     }
                     dir = -1f;
                 }
-                // Advances by the fixed timestep per rendered frame; with speed 40 and a 0.02
-                // step, each frame adds 0.8.
-                _progress += Time.fixedDeltaTime * _effectSpeed * dir;
+                // Advances by the frame's time; with speed 40, a 0.02 s frame adds 0.8.
+                _progress += Time.deltaTime * _effectSpeed * dir;
                 // The iteration count follows progress; the loop compares the float, so 2.4 gives
                 // three passes.
                 _blurIterations = _progress;

@@ -66,7 +66,10 @@ namespace PriviZo.TransitionEffect
                 yield return null;
             }
             _targetCam.gameObject.SetActive(true);
-            // A new texture is created on every play at the current screen size.
+            // A new texture is created on every play at the current screen size, and the last
+            // play's texture is destroyed.
+            if (_renderTexture != null)
+                DestroyImmediate(_renderTexture);
             _renderTexture = new RenderTexture(Screen.width, Screen.height, 24);
             _targetCam.targetTexture = _renderTexture;
             float rectWidth = 1.0f;

@@ -71,7 +71,7 @@ namespace PriviZo.TransitionEffect
         /// an inactive object.
         /// </summary>
         public virtual void Play(EffectType mode) {
-            if (_bPlay || !gameObject.activeSelf)
+            if (_bPlay || !gameObject.activeInHierarchy)
                 return;
             enabled = true;
             StopAllCoroutines();

@@ -104,7 +104,7 @@ namespace PriviZo.TransitionEffect
                             WeakDelegate wDel = listWeakDelegates[i];
                             object o = wDel.Refrence.Target;
 
-                            if (o == null)
+                            if (o == null && !wDel.Method.IsStatic)
                                 listWeakDelegates.RemoveAt(i);
 
                             if (o == del.Target && wDel.Method == del.Method)
@@ -128,7 +128,7 @@ namespace PriviZo.TransitionEffect
                 {
                     listWeakDelegates.RemoveAll(delegate (WeakDelegate weakDelegate)
                     {
-                        return (weakDelegate.Refrence != null && !weakDelegate.Refrence.IsAlive);
+                        return (weakDelegate.Refrence != null && !weakDelegate.Refrence.IsAlive && !weakDelegate.Method.IsStatic);
                     }
                     );
                 }
@@ -143,7 +143,9 @@ namespace PriviZo.TransitionEffect
         /// </summary>
         public void Raise(object sender, EventArgs e)
         {
-            WeakDelegate[] itens = listWeakDelegates.ToArray();
+            WeakDelegate[] itens;
+            lock (listWeakDelegates)
+                itens = listWeakDelegates.ToArray();
 
             if (itens == null || itens.Length == 0)
                 return;

@@ -37,5 +37,22 @@ namespace TransitionEffect.Tests
             Assert.True(prefab == null);
             File.Delete(path);
         }
+
+        [Fact]
+        public void DestroyUnloadsEveryCachedBundlePastAMissingOne()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "Shader Plain\n");
+            AssetBundleLoader loader = AssetBundleLoader.Instance;
+
+            Assert.Null(loader.LoadAssetBundle(path + ".missing"));
+            Shader shader = loader.LoadObjFromAB<Shader>(path, "Plain");
+            Assert.Same(shader, loader.LoadObjFromAB<Shader>(path, "Plain"));
+
+            loader.Destroy();
+            Assert.Empty(AssetBundleLoader.AssetCacheDic);
+            Assert.True(shader == null);
+            File.Delete(path);
+        }
     }
 }

@@ -55,6 +55,10 @@ namespace TransitionEffect.Tests
             path01[1].worldPosition = Vector3.zero;
             manager.RecalculatePath(new Vector3(1, 2, 3), new Vector3(0, 90, 0), new Vector3(5, 0, 5), new Vector3(0, -90, 0), ori01, ori02);
             Assert.Equal(Vector3.zero, path01[1].worldPosition);
+
+            // A later refit to the recorded rotation turns the orientations back.
+            manager.RecalculatePath(new Vector3(1, 2, 4), Vector3.zero, new Vector3(5, 0, 5), new Vector3(0, -90, 0), ori01, ori02);
+            Near(new Vector3(20, 0, 0), path01.orientationList[1].rotation.eulerAngles, 0.01f);
         }
 
         [Fact]
@@ -84,6 +88,26 @@ namespace TransitionEffect.Tests
             Step(100);
             Assert.Equal(stoppedAt, flyer.position);
             Assert.Equal(1, finished);
+        }
+
+        [Fact]
+        public void ThePathEndHandlersStopTheCurrentPaths()
+        {
+            CameraPath path01 = LoadPath("Effect4/Path01.xml"), path02 = LoadPath("Effect4/Path02.xml");
+            manager.CurCameraPath01 = path01;
+            manager.CurCameraPath02 = path02;
+            int ended = 0;
+            manager.OnCamAnimEnd = () => ended++;
+            GameObject flyer = new GameObject("flyer");
+
+            manager.PlayCamAnim(path01, flyer, manager.OnCamPath01AnimEnd);
+            Step(100);
+            manager.PlayCamAnim(path02, flyer, manager.OnCamPath02AnimEnd);
+            Step(100);
+
+            Assert.Equal(2, ended);
+            Assert.False(path01.gameObject.activeSelf);
+            Assert.False(path02.gameObject.activeSelf);
         }
     }
 }

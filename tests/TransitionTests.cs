@@ -73,8 +73,9 @@ namespace TransitionEffect.Tests
         {
             Vector4 direction = default;
             bool rendersToTexture = false;
+            RenderTexture texture = null;
             effect.OnTransitEffectStartListener += () => direction = mgr.EffectCamCompl00.GetComponent<CustomDirectionWipeEffect>().material.GetVector("_Direction");
-            effect.OnTransEffectMidListener += () => rendersToTexture = mgr.EffectCamCompl01.gameObject.activeSelf && mgr.EffectCamCompl01.targetTexture != null;
+            effect.OnTransEffectMidListener += () => rendersToTexture = mgr.EffectCamCompl01.gameObject.activeSelf && (texture ??= mgr.EffectCamCompl01.targetTexture) != null;
 
             Start(EffectType.ST_CamDirectionWipeEffect);
             PlayToEnd();
@@ -91,6 +92,8 @@ namespace TransitionEffect.Tests
             PlayToEnd();
             Assert.Equal(Sequence, calls);
             AssertEffectCamerasHidden();
+            // The second play destroys the first play's texture.
+            Assert.True(texture == null);
         }
 
         [Fact]

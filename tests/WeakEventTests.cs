@@ -52,6 +52,32 @@ namespace TransitionEffect.Tests
             Assert.Single(handlers);
         }
 
+        static int staticCalls;
+        static void OnStatic(object s, EventArgs e) => staticCalls++;
+
+        [Fact]
+        public void StaticHandlersAreNeitherPrunedNorRemovedTwice()
+        {
+            WeakEvent<EventHandler> evt = new WeakEvent<EventHandler>();
+            Listener listener = new Listener();
+            evt.Add(OnStatic);
+            evt.Add(listener.OnEvent);
+            evt.Remove(listener.OnEvent);
+            AddCollectedListener(evt);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            staticCalls = 0;
+            evt.Raise(this, EventArgs.Empty);
+            evt.Raise(this, EventArgs.Empty);
+            Assert.Equal(2, staticCalls);
+
+            evt.Add(listener.OnEvent);
+            evt.Remove(OnStatic);
+            evt.Raise(this, EventArgs.Empty);
+            Assert.Equal(2, staticCalls);
+            Assert.Equal(1, listener.calls);
+        }
+
         [Fact]
         public void ADelegateOfTheWrongFormIsRefused()
         {
