@@ -6,7 +6,7 @@ using Xunit;
 namespace TransitionEffect.Tests
 {
     /// <summary>
-    /// J9: loading bundles through the cache, and the objects in them.
+    /// Loading bundles through the cache, and the objects in them.
     /// </summary>
     public class AssetBundleLoaderTests : SceneTest
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace TransitionEffect.Tests
 {
     /// <summary>
-    /// J6: refitting the recorded paths to the poses, and playing and stopping them.
+    /// Refitting the recorded paths to the poses, and playing and stopping them.
     /// </summary>
     public class CameraPathManagerTests : SceneTest
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace TransitionEffect.Tests
 {
     /// <summary>
-    /// J7: camera snapshots and projection; J8: the camera manager.
+    /// Camera snapshots and projection, and the camera manager.
     /// </summary>
     public class CameraTests : SceneTest
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace TransitionEffect.Tests
 {
     /// <summary>
-    /// J1-J5: TransitionEffectComponent as a caller uses it, with the engine stepping frames.
+    /// TransitionEffectComponent as a caller uses it, with the engine stepping frames.
     /// </summary>
     public class TransitionTests : SceneTest
     {

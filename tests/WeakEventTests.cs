@@ -8,7 +8,7 @@ using Xunit;
 namespace TransitionEffect.Tests
 {
     /// <summary>
-    /// J10: weak events.
+    /// Weak events.
     /// </summary>
     public class WeakEventTests
     {
