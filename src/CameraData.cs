@@ -121,11 +121,10 @@ namespace PriviZo.TransitionEffect
             tmpVec.y -= this.pixelRect.y;
 
 
-            tmpVec.x = 2.0f * tmpVec.x / (float)this.pixelRect.width - 1.0f;
-            tmpVec.y = 2.0f * tmpVec.y / (float)this.pixelRect.height - 1.0f;
+            tmpVec.x = 2.0f * tmpVec.x / this.pixelRect.width - 1.0f;
+            tmpVec.y = 2.0f * tmpVec.y / this.pixelRect.height - 1.0f;
 
-            float tmpMV = this.projectionMatrix.MultiplyPoint(new Vector3(0, 0, -screenPoint.z)).z;
-            tmpVec.z = tmpMV;
+            tmpVec.z = this.projectionMatrix.MultiplyPoint(new Vector3(0, 0, -screenPoint.z)).z;
             tmpVec = inverseViewProj.MultiplyPoint(tmpVec);
             return tmpVec;
         }

@@ -110,13 +110,12 @@ namespace PriviZo.TransitionEffect
         /// </summary>
         public override void Play(EffectType mode)
         {
-            float delayTime = 0.0f;
             // A running effect or an inactive object ignores the call, so overlapping plays never
             // restart it.
             if (_bPlay || !gameObject.activeInHierarchy)
                 return;
             enabled = true;
-            _delayTime = delayTime;
+            _delayTime = 0.0f;
             if (_efctTask != null)
             {
                 StopCoroutine(_efctTask);

@@ -595,7 +595,7 @@ namespace PriviZo.TransitionEffect
 
             if (_prefab != null)
             {
-                GameObject go = Instantiate(_prefab, Vector3.zero, Quaternion.identity, transform) as GameObject;
+                GameObject go = Instantiate(_prefab, Vector3.zero, Quaternion.identity, transform);
                 if (go.GetComponent<CameraPath>() != null)
                 {
                     return go.GetComponent<CameraPath>();

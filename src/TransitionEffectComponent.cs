@@ -29,8 +29,7 @@ namespace PriviZo.TransitionEffect
         /// <param name="assetbundlePath"></param>
         public void Initialize(string assetbundlePath)
         {
-            string name = "TransitionEffect";
-            _rootGObj = new GameObject(name);
+            _rootGObj = new GameObject("TransitionEffect");
             Object.DontDestroyOnLoad(_rootGObj);
             if (_rootGObj != null)
             {
