@@ -294,7 +294,7 @@ namespace PriviZo.TransitionEffect
         /// </summary>
         public void StartEffect(EffectType effectType, Vector3 startPos, Vector3 destPos, Vector3 startRot, Vector3 destRot, bool bMoveBack = false)
         {
-            Camera cam = MonoSingletonBase<CameraManager>.Instance.MainCamera.CameraCmp;
+            Camera cam = CameraManager.Instance.MainCamera.CameraCmp;
             if (_bPlaying)//已经在播放中
                 return;
             CurEffectType = effectType;
@@ -341,24 +341,24 @@ namespace PriviZo.TransitionEffect
         {
             if (_effectCamCompl00 == null || _effectCamCompl01 == null)
                 return;
-            MonoSingletonBase<CameraManager>.Instance.SetCameraPos(_effectCamCompl00, startPos);
-            MonoSingletonBase<CameraManager>.Instance.SetCameraRot(_effectCamCompl00, startRot);
-            float fovV = MonoSingletonBase<CameraManager>.Instance.MainCamera.CameraCmp.fieldOfView;
-            MonoSingletonBase<CameraManager>.Instance.SetCameraFOV(_effectCamCompl00, fovV);
+            CameraManager.Instance.SetCameraPos(_effectCamCompl00, startPos);
+            CameraManager.Instance.SetCameraRot(_effectCamCompl00, startRot);
+            float fovV = CameraManager.Instance.MainCamera.CameraCmp.fieldOfView;
+            CameraManager.Instance.SetCameraFOV(_effectCamCompl00, fovV);
             // The wipe gives camera 01 the full viewport (normalized 0..1). Other types copy the
             // main FOV to it instead. OnEffectEnd later resets both values to the main camera's.
             if (CurEffectType == EffectType.ST_CamDirectionWipeEffect)
             {
                 Rect rect = new Rect(0, 0, 1, 1);
-                MonoSingletonBase<CameraManager>.Instance.SetCamRect(_effectCamCompl01, rect);
+                CameraManager.Instance.SetCamRect(_effectCamCompl01, rect);
             }
             else
             {
-                MonoSingletonBase<CameraManager>.Instance.SetCameraFOV(_effectCamCompl01, fovV);
+                CameraManager.Instance.SetCameraFOV(_effectCamCompl01, fovV);
             }
 
-            Rect camRect = MonoSingletonBase<CameraManager>.Instance.MainCamera.CameraCmp.rect;
-            MonoSingletonBase<CameraManager>.Instance.SetCamRect(_effectCamCompl00, camRect);
+            Rect camRect = CameraManager.Instance.MainCamera.CameraCmp.rect;
+            CameraManager.Instance.SetCamRect(_effectCamCompl00, camRect);
 
             if (OnTransEffectPathStart != null)
             {
@@ -515,8 +515,8 @@ namespace PriviZo.TransitionEffect
             if (_effectCompl != null)
                 _effectCompl.enabled = false;
 
-            MonoSingletonBase<CameraManager>.Instance.SetCamRect(_effectCamCompl01, MonoSingletonBase<CameraManager>.Instance.MainCamera.CameraCmp.rect);
-            MonoSingletonBase<CameraManager>.Instance.SetCameraFOV(_effectCamCompl01, MonoSingletonBase<CameraManager>.Instance.MainCamera.CameraCmp.fieldOfView);
+            CameraManager.Instance.SetCamRect(_effectCamCompl01, CameraManager.Instance.MainCamera.CameraCmp.rect);
+            CameraManager.Instance.SetCameraFOV(_effectCamCompl01, CameraManager.Instance.MainCamera.CameraCmp.fieldOfView);
 
             if (OnTransEffectOutListener != null)
             {

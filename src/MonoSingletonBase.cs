@@ -19,9 +19,9 @@ namespace PriviZo.TransitionEffect
             // The lock guards the lookup only; the null check before it is not locked.
             get
             {
-                if (MonoSingletonBase<T>._instance == null)
+                if (_instance == null)
                 {
-                    lock (MonoSingletonBase<T>._singletonLock)
+                    lock (_singletonLock)
                     {
                         T[] instances = FindObjectsOfType(typeof(T)) as T[];
                         // More than one instance in the scene returns null and leaves _instance
@@ -36,14 +36,14 @@ namespace PriviZo.TransitionEffect
                             // With none present, a new GameObject named after the type is created
                             // to host it.
                             var obj = new GameObject();
-                            MonoSingletonBase<T>._instance = obj.AddComponent<T>();
+                            _instance = obj.AddComponent<T>();
                             obj.name = "(singleton) " + typeof(T);
                         }
-                        else MonoSingletonBase<T>._instance = instances[0];
+                        else _instance = instances[0];
                     }
                 }
 
-                return MonoSingletonBase<T>._instance;
+                return _instance;
             }
         }
     }
