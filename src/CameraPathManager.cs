@@ -199,7 +199,7 @@ namespace PriviZo.TransitionEffect
             
             // Bezier control handles are local vectors, so they are only rotated, never moved by
             // pos.
-            bool isCircle = camPath.interpolation == CameraPath.Interpolation.Bezier;
+            bool isBezier = camPath.interpolation == CameraPath.Interpolation.Bezier;
             //offset是为了保证偏移的距离不变，保证路径的不变
             for (int i = 0; i < pointsCount; i++)
             {
@@ -208,7 +208,7 @@ namespace PriviZo.TransitionEffect
                 Vector3 offset = camPathOri.worldPosition[i] - camPathOri.worldPosition[curIndex];
                 offset = Quaternion.Euler(curConfRot) * offset;
                 camPath[i].worldPosition = ResetPos(pos, offset);
-                if (isCircle)
+                if (isBezier)
                 {
                     Vector3 forwardCtrlPoints = Quaternion.Euler(curConfRot) * camPathOri.pointsForwardCtrlPoints[i];
                     camPath[i].forwardControlPointLocal = forwardCtrlPoints;
@@ -296,7 +296,7 @@ namespace PriviZo.TransitionEffect
         #endregion
     }
 
-    #region camPath2
+    #region CamPathOri
     /// <summary>
     /// Snapshot of a path as recorded, used as the fixed reference for every refit. Arrays are
     /// indexed like the path's points and orientations.
@@ -333,8 +333,8 @@ namespace PriviZo.TransitionEffect
             }
 
             worldPosition = new Vector3[camPath.numberOfPoints];
-            bool isCircle = camPath.interpolation == CameraPath.Interpolation.Bezier;
-            if (isCircle)
+            bool isBezier = camPath.interpolation == CameraPath.Interpolation.Bezier;
+            if (isBezier)
             {
                 pointsForwardCtrlPoints = new Vector3[camPath.numberOfPoints];
                 pointsBackwardCtrlPoints = new Vector3[camPath.numberOfPoints];
@@ -344,7 +344,7 @@ namespace PriviZo.TransitionEffect
             {
                 CameraPathControlPoint ctrlPoint = camPath[i];
                 worldPosition[i] = new Vector3(ctrlPoint.worldPosition.x, ctrlPoint.worldPosition.y, ctrlPoint.worldPosition.z);
-                if (isCircle)
+                if (isBezier)
                 {
                     splitCtrlPoint[i] = camPath[i].splitControlPoints;
                     Vector3 forwardCtrlPoint = ctrlPoint.forwardControlPointLocal;
