@@ -92,7 +92,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => properties[name] = value;
         public void SetVector(string name, Vector4 value) => properties[name] = value;
         public void SetTexture(string name, Texture value) => properties[name] = value;
-        public float GetFloat(string name) => properties.TryGetValue(name, out object v) ? (float)v : 0f;
         public Vector4 GetVector(string name) => properties.TryGetValue(name, out object v) ? (Vector4)v : default(Vector4);
     }
 
